@@ -14,7 +14,7 @@ public partial class Initialize : Control
 	{
 		if (!File.Exists(ProjectSettings.GlobalizePath("user://boot.bin")))
 		{
-			CallDeferred(MethodName.GoToActivation);
+			CallDeferred(nameof(GoToActivation));
 			return;
 		}
 		else
@@ -24,7 +24,7 @@ public partial class Initialize : Control
 
 			if (bootLoadResult != Error.Ok)
 			{
-				CallDeferred(MethodName.GoToActivation);
+				CallDeferred(nameof(GoToActivation));
 				return;
 			}
 
@@ -40,7 +40,7 @@ public partial class Initialize : Control
 			{
 				GlobalManager.isDemoMode = true;
 			}
-			CallDeferred(MethodName.VerifyUsers);
+			CallDeferred(nameof(VerifyUsers));
 			return;
 		}
 		else
@@ -54,11 +54,11 @@ public partial class Initialize : Control
 		}
         if(isActivated)
         {
-			CallDeferred(MethodName.VerifyUsers);
+			CallDeferred(nameof(VerifyUsers));
 		}
         else
         {
-			CallDeferred(MethodName.GoToActivation);
+			CallDeferred(nameof(GoToActivation));
         }
 		
 	}
@@ -79,7 +79,7 @@ public partial class Initialize : Control
 		if (configLoadResult != Error.Ok)
 		{
 			GD.Print("No config found.");
-			CallDeferred(MethodName.GoToOutOfBoxExperience);
+			CallDeferred(nameof(GoToOutOfBoxExperience));
 			return;
 		}
 		else

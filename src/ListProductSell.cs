@@ -119,7 +119,7 @@ public partial class ListProductSell : PanelContainer
     /// <summary>
     /// Services are never limited by stock.
     /// </summary>
-    public bool HasEnoughStock(int newAmount)
+    public bool HasEnoughStock(int newAmount = 0)
     {
         if(isService)
         {

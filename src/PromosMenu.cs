@@ -1,5 +1,4 @@
 using Godot;
-using ME_Stock.Assets.Scripts.Resources;
 
 public partial class PromosMenu : MarginContainer
 {

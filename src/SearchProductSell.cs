@@ -1,5 +1,4 @@
 using Godot;
-using GodotPlugins.Game;
 using System;
 
 public partial class SearchProductSell : PanelContainer

@@ -3,15 +3,18 @@ using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Godot;
+using HttpClient = System.Net.Http.HttpClient;
 
 public class UpdateChecker
 {
+    public static string versionUrl = "https://dl.studio.example/me-stock/version.txt";
+
     public static async Task<string?> GetLatestVersion()
     {
         using var client = new HttpClient();
         try
         {
-            var response = await client.GetAsync("https://dl.studio.example/me-stock/version.txt");
+            var response = await client.GetAsync(versionUrl);
             response.EnsureSuccessStatusCode();
             string versionToReturn = await response.Content.ReadAsStringAsync();
             return versionToReturn;
