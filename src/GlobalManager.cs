@@ -35,8 +35,7 @@ public partial class GlobalManager : Node
 	public static bool autoUpgrade = false;
 	public override void _Ready()
 	{
-		databaseManagerScript = GD.Load<GDScript>("res://Assets/Scripts/Global/DataBaseManager.gd");
-		dbManager = (GodotObject)databaseManagerScript.New();
+		dbManager = new DataBaseManager();
 		dbManager.Call("StartDB");
 	}
 
