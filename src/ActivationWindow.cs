@@ -165,7 +165,7 @@ public partial class ActivationWindow : Node
 
 		bootFile.SetValue("Boot", "hash", GlobalManager.HashDate());
 
-		bootFile.SaveEncryptedPass("user://boot.bin", "BOOT_FILE_PASSWORD");
+		bootFile.SaveEncryptedPass("user://boot.bin", "MES-Boot");
 	}
 
 	public void AskCancelation()
