@@ -166,7 +166,7 @@ public partial class ConfigMenu : MarginContainer {
 		if(allGood) {
 			if(GlobalManager.loggedUserIsAdmin) {
 				GlobalManager.loggedUser = settingsCurrentName.Text;
-				GetNode<Label>("Content/Tail/TaskBar/LoggedUser").Text = settingsCurrentName.Text;
+				mainProgram.GetNode<Label>("Content/Tail/TaskBar/LoggedUser").Text = settingsCurrentName.Text;
 				
 				newName = settingsCurrentName.Text;
 			}

@@ -194,7 +194,7 @@ public partial class ProvidersMenu : MarginContainer{
 
             deleteProviderMenu.CurrentTab = 1;
 		} else {
-            mainProgram.eventWindow.ShowWarning("ERR_TITTLE_3", "ERR_DESC_4");
+            mainProgram.eventWindow.ShowWarning("ERR_TITLE_3", "ERR_DESC_4");
         }
 	}
 
