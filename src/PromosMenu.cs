@@ -146,10 +146,52 @@ public partial class PromosMenu : MarginContainer
         }
     }
 
+    public void UpdatePromo()
+    {
+        if (GlobalManager.isDemoMode == false && GlobalManager.DoesPromoExist(editOriginalID.ToString()) == true)
+        {
+            string[] fields = updatePromoDetails.GetPromoDetails();
+            // A changed ID that is already in use ends the call silently, as registering does.
+            if (editOriginalID != long.Parse(fields[0]) && GlobalManager.DoesPromoExist(fields[0]) == true) { return; }
+            GlobalManager.UpdatePromoToDataBase(editOriginalID.ToString(), fields[0], fields[1], fields[2], fields[3] == "1", fields[4], fields[5], fields[6], fields[7], fields[8], fields[9], fields[10]);
+            CancelUpdatePromo();
+            mainProgram.eventWindow.ShowMessage("MSG_TITLE_2", "MSG_DESC_2");
+        }
+    }
+
     public void CancelUpdatePromo()
     {
         updateMenu.CurrentTab = 0;
         editSearchInput.Text = "";
         updatePromoDetails.ClearFields();
+    }
+
+    public void SearchDelete()
+    {
+        if (GlobalManager.DoesPromoExist(deleteSearchInput.Text) == true)
+        {
+            deletePromoDetails.ReadPromoDetails(deleteSearchInput.Text);
+            deleteMenu.CurrentTab = 1;
+        }
+        else
+        {
+            mainProgram.eventWindow.ShowWarning("ERR_TITLE_15", "ERR_DESC_22");
+        }
+    }
+
+    public void AskDelete()
+    {
+        if (GlobalManager.DoesPromoExist(deletePromoDetails.promoID.Value.ToString()) == true)
+        {
+            GlobalManager.DeletePromoFromDataBase(deletePromoDetails.promoID.Value.ToString());
+            CancelDelete();
+        }
+    }
+
+    public void CancelDelete()
+    {
+        deleteMenu.CurrentTab = 0;
+        deleteSearchInput.Text = "";
+        deletePromoDetails.ClearFields();
     }
 }

@@ -62,11 +62,11 @@ public static class App
 	public static void Type(string path, string text) => Get<LineEdit>(path).Text = text;
 	public static void Set(string path, double value) => Get<SpinBox>(path).Value = value;
 
-	/// <summary>The title of the event window, which the screens use for every message; then it is closed.</summary>
+	/// <summary>The title of the event window, which the screens use for every message (null when none shows); then it is closed.</summary>
 	public static string Message()
 	{
 		var window = Get<PopUpWindowManager>("EventWindow");
-		string shown = window.Visible ? window.Title : "";
+		string shown = window.Visible ? window.Title : null;
 		window.Visible = false;
 		return shown;
 	}
