@@ -174,7 +174,7 @@ public partial class ReportsMenu : MarginContainer
 			newListing.reportsManager = this;
 			if (fromDaily)
 			{
-				newListing.GetDataDaily(sale[0], sale[1], sale[2], sale[3]);
+				newListing.GetDataDaily(sale[0], sale[4], sale[2], sale[3]);
 				dailySalesCounter += 1;
 			}
 			else
@@ -227,7 +227,7 @@ public partial class ReportsMenu : MarginContainer
 			newListing.reportsManager = this;
 			if (fromDaily)
 			{
-				newListing.GetDataDaily(sale[0], sale[1], sale[2], sale[3]);
+				newListing.GetDataDaily(sale[0], sale[4], sale[2], sale[3]);
 				dailySalesCounter += 1;
 			}
 			else

@@ -77,7 +77,7 @@ public class BackOfficeTests
 		Assert.Equal("$170", payments.center_text);
 		Assert.Equal(100f, (float)payments.data["GEN_CASH"]);
 		Assert.Equal(1f, (float)App.Get<Charts.Chart>(R + "DailyPaymentsTypeChart").data["GEN_OTHER"]);
-		Assert.Equal(3, App.Get<Node>(R + "SalesListDailyMenu").GetChildCount());
+		Assert.Equal(new[] { "Ana Admin", "Ana Admin", "Ana Admin" }, Labels(R + "SalesListDailyMenu", "Organizer/Date/Value"));
 
 		var chart = App.Get<Charts.Chart>(R + "SalesChart");
 		foreach ((Action period, string name, int points) in new (Action, string, int)[]
