@@ -45,7 +45,7 @@ public partial class DataBaseManager : GodotObject
 
 	public bool DoesProductExist(string id)
 	{
-		return Rows("SELECT id FROM Products WHERE id = @p0;", id).Count > 0;
+		return Exists("Products", id);
 	}
 
 	public int GetLatestProductID()
@@ -97,7 +97,7 @@ public partial class DataBaseManager : GodotObject
 
 	public bool DoesDepartmentExist(string id)
 	{
-		return Rows("SELECT id FROM Departments WHERE id = @p0;", id).Count > 0;
+		return Exists("Departments", id);
 	}
 
 	public int GetLatestDepartmentID()
@@ -148,7 +148,7 @@ public partial class DataBaseManager : GodotObject
 
 	public bool DoesProviderExist(string id)
 	{
-		return Rows("SELECT id FROM Providers WHERE id = @p0;", id).Count > 0;
+		return Exists("Providers", id);
 	}
 
 	public string[] GetProvider(string id)
@@ -186,7 +186,7 @@ public partial class DataBaseManager : GodotObject
 
 	public bool DoesPromoExist(string id)
 	{
-		return Rows("SELECT id FROM Promos WHERE id = @p0;", id).Count > 0;
+		return Exists("Promos", id);
 	}
 
 	public int GetLatestPromoID()
@@ -222,7 +222,7 @@ public partial class DataBaseManager : GodotObject
 
 	public bool DoesSaleExist(string saleID)
 	{
-		return Rows("SELECT id FROM Sales WHERE id = @p0;", saleID).Count > 0;
+		return Exists("Sales", saleID);
 	}
 
 	public string[] GetSale(string saleID)
@@ -320,7 +320,12 @@ public partial class DataBaseManager : GodotObject
 		return Rows("SELECT * FROM Sales WHERE date BETWEEN @p0 AND @p1;", Day(from), Day(to));
 	}
 
-	private int LatestID(string table)
+	private static bool Exists(string table, string id)
+	{
+		return Rows("SELECT id FROM " + table + " WHERE id = @p0;", id).Count > 0;
+	}
+
+	private static int LatestID(string table)
 	{
 		return (int)Rows("SELECT IFNULL(MAX(id), 0) AS latest FROM " + table + ";")[0].AsGodotDictionary()["latest"];
 	}
