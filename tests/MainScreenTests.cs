@@ -51,7 +51,7 @@ public class MainScreenTests
 		Assert.False(App.Get<Label>("Content/Head/TitleBar/AdminWarning").Visible);
 		menu.SelectInventoryMenu();
 		Assert.Equal(4, App.Get<TabContainer>("MainMenu/GlobalMenu").CurrentTab);
-		App.Tree.Root.PropagateNotification(Node.NotificationWMCloseRequest);
+		App.Tree.Root.PropagateNotification((int)Node.NotificationWMCloseRequest);
 		App.Frames();
 		Assert.Equal("LoginManager", App.Scene);
 	}

@@ -117,7 +117,7 @@ internal sealed class FrameSynchronizationContext : SynchronizationContext
 
 public partial class Node : GodotObject
 {
-	public const int NotificationWMCloseRequest = 1006;
+	public const long NotificationWMCloseRequest = 1006;
 
 	private readonly System.Collections.Generic.List<Node> children = new();
 	private Node parent;
