@@ -71,6 +71,9 @@ public static class App
 		return shown;
 	}
 
+	/// <summary>The description the event window shows with its title.</summary>
+	public static string Said() => Text("EventWindow/Content/Content/Information/Message");
+
 	/// <summary>The activation window's demo: the trial starts and the first-run setup opens.</summary>
 	public static OutOfBox Demo()
 	{

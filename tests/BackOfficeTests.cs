@@ -6,7 +6,6 @@ using Xunit;
 
 public class BackOfficeTests
 {
-	static string Said() => App.Text("EventWindow/Content/Content/Information/Message");
 	static string[] Labels(string list, string label) => App.Get<Node>(list).GetChildren().Select(r => r.GetNode<Label>(label).Text).ToArray();
 
 	[Fact]

@@ -7,7 +7,6 @@ using Xunit;
 public class SettingsTests
 {
 	const string C = "ConfigMenu/";
-	static string Said() => App.Text("EventWindow/Content/Content/Information/Message");
 
 	static ConfigFile User(string name)
 	{
@@ -28,11 +27,11 @@ public class SettingsTests
 		App.Type(C + "SettingsCurrentRepeatPSW", "other");
 		config.SavePersonalSettings();
 		Assert.Equal("ERR_TITLE_5", App.Message());
-		Assert.Equal("ERR_DESC_6", Said());
+		Assert.Equal("ERR_DESC_6", App.Said());
 		App.Type(C + "SettingsCurrentRepeatPSW", "new");
 		App.Type(C + "SettingsCurrentUser", "bob");
 		config.SavePersonalSettings();
-		Assert.Equal("ERR_DESC_7", Said());
+		Assert.Equal("ERR_DESC_7", App.Said());
 		Assert.True(File.Exists(App.UserDir + "usr/admin.bin"));
 		App.Type(C + "SettingsCurrentUser", "ana");
 		App.Type(C + "SettingsCurrentName", "Ana Boss");
@@ -65,7 +64,7 @@ public class SettingsTests
 			App.Type(C + "NewUserPassword", password);
 			config.SaveNewUser();
 			Assert.Equal("ERR_TITLE_8", App.Message());
-			Assert.Equal(refusal, Said());
+			Assert.Equal(refusal, App.Said());
 		}
 		App.Type(C + "NewUsername", "carl");
 		App.Type(C + "NewUserPassword", "c");

@@ -104,10 +104,10 @@ public class StartupTests
 		App.Type("Content/Container/PasswordInput", "wrong");
 		login.Login();
 		Assert.Equal("LOGIN_ERR_TITLE", App.Message());
-		Assert.Equal("LOGIN_ERR_PSW", App.Text("EventWindow/Content/Content/Information/Message"));
+		Assert.Equal("LOGIN_ERR_PSW", App.Said());
 		App.Type("Content/Container/UserInput", "nobody");
 		login.Login();
-		Assert.Equal("LOGIN_ERR_NO_USER", App.Text("EventWindow/Content/Content/Information/Message"));
+		Assert.Equal("LOGIN_ERR_NO_USER", App.Said());
 		App.Frames();
 		Assert.Equal("LoginManager", App.Scene);
 
