@@ -82,7 +82,6 @@ public sealed class Dictionary : IEnumerable<KeyValuePair<Variant, Variant>>
 	public int Count => keys.Count;
 
 	public void Add(Variant key, Variant value) => this[key] = value;
-	public bool ContainsKey(Variant key) => values.ContainsKey(key);
 
 	public IEnumerator<KeyValuePair<Variant, Variant>> GetEnumerator() =>
 		keys.Select(k => new KeyValuePair<Variant, Variant>(k, values[k])).GetEnumerator();

@@ -9,11 +9,9 @@ namespace Godot;
 public enum Error
 {
 	Ok = 0,
-	Failed = 1,
 	FileNotFound = 7,
 	FileCantOpen = 12,
 	FileCorrupt = 16,
-	InvalidParameter = 31,
 	DoesNotExist = 33,
 	ParseError = 43,
 }
@@ -37,25 +35,17 @@ public readonly struct Variant : IEquatable<Variant>
 	public static implicit operator Variant(double from) => new(from);
 	public static implicit operator Variant(string from) => new(from);
 	public static implicit operator Variant(StringName from) => new(from?.ToString());
-	public static implicit operator Variant(NodePath from) => new(from);
 	public static implicit operator Variant(byte[] from) => new(from);
 	public static implicit operator Variant(string[] from) => new(from);
-	public static implicit operator Variant(Vector2 from) => new(from);
-	public static implicit operator Variant(Color from) => new(from);
-	public static implicit operator Variant(GodotObject from) => new(from);
 	public static implicit operator Variant(Collections.Array from) => new(from);
 	public static implicit operator Variant(Collections.Dictionary from) => new(from);
 
 	public static explicit operator bool(Variant from) => (bool)from.ConvertTo(typeof(bool));
 	public static explicit operator int(Variant from) => (int)from.ConvertTo(typeof(int));
-	public static explicit operator long(Variant from) => (long)from.ConvertTo(typeof(long));
 	public static explicit operator float(Variant from) => (float)from.ConvertTo(typeof(float));
-	public static explicit operator double(Variant from) => (double)from.ConvertTo(typeof(double));
 	public static explicit operator string(Variant from) => (string)from.ConvertTo(typeof(string));
 	public static explicit operator byte[](Variant from) => (byte[])from.ConvertTo(typeof(byte[]));
 	public static explicit operator string[](Variant from) => (string[])from.ConvertTo(typeof(string[]));
-	public static explicit operator Vector2(Variant from) => (Vector2)from.ConvertTo(typeof(Vector2));
-	public static explicit operator GodotObject(Variant from) => (GodotObject)from.ConvertTo(typeof(GodotObject));
 	public static explicit operator Collections.Array(Variant from) => (Collections.Array)from.ConvertTo(typeof(Collections.Array));
 	public static explicit operator Collections.Dictionary(Variant from) => (Collections.Dictionary)from.ConvertTo(typeof(Collections.Dictionary));
 
