@@ -32,8 +32,10 @@ public static class Program
 		updateServer ??= new UpdateServer.UpdateServer(ProjectSettings.GetSetting("application/config/version").AsString());
 		UpdateChecker.versionUrl = updateServer.VersionUrl;
 		var tree = new SceneTree();
-		foreach (string name in new[] { "GlobalManager" })
+		string[] project = System.IO.File.ReadAllLines(ProjectSettings.GlobalizePath("res://project.godot"));
+		foreach (string line in project.SkipWhile(l => l != "[autoload]").Skip(1).TakeWhile(l => !l.StartsWith("[")).Where(l => l.Contains('=')))
 		{
+			string name = line.Substring(0, line.IndexOf('='));
 			string script = ProjectSettings.GetSetting("autoload/" + name).AsString().TrimStart('*');
 			Type type = typeof(Program).Assembly.GetType(System.IO.Path.GetFileNameWithoutExtension(script));
 			var autoload = (Node)Activator.CreateInstance(type);
