@@ -170,6 +170,7 @@ public partial class ConfigMenu : MarginContainer {
 				
 				newName = settingsCurrentName.Text;
 			}
+			GlobalManager.loggedUserID = newUsername;
 			SaveCurrentUser(newName, newUsername, newPassword, newIsAdmin);
 		}
 	}
@@ -273,6 +274,10 @@ public partial class ConfigMenu : MarginContainer {
 	}
 
 	public void SaveModifyUser() {
+		if(modifyCurrentUser == string.Empty) {
+			mainProgram.eventWindow.ShowWarning("ERR_TITLE_6", "ERR_DESC_9");
+			return;
+		}
 		bool allGood = true;
 		string[] userFiles = System.IO.Directory.GetFiles(ProjectSettings.GlobalizePath("user://usr"));
 		string configPath = ProjectSettings.GlobalizePath("user://usr/" + modifyCurrentUser + ".bin");

@@ -40,8 +40,12 @@ public class SettingsTests
 		Assert.Equal("Ana Boss", App.Text("Content/Tail/TaskBar/LoggedUser"));
 		Assert.False(File.Exists(App.UserDir + "usr/admin.bin"));
 		Assert.Equal("new", (string)User("ana").GetValue("UserData", "password"));
+		config.LoadPersonalSettings();
+		App.Type(C + "SettingsCurrentName", "Ana Chief");
+		config.SavePersonalSettings();
+		Assert.False(File.Exists(App.UserDir + "usr/admin.bin"));
 		App.Login("ana", "new");
-		Assert.Equal("Ana Boss", GlobalManager.loggedUser);
+		Assert.Equal("Ana Chief", GlobalManager.loggedUser);
 	}
 
 	[Fact]
