@@ -199,6 +199,11 @@ public partial class DataBaseManager : GodotObject
 		return Record("SELECT * FROM Promos WHERE id = @p0;", id);
 	}
 
+	public Godot.Collections.Array GetAllPromos()
+	{
+		return Rows("SELECT * FROM Promos;");
+	}
+
 	public Godot.Collections.Array SearchPromos(string searchTerm)
 	{
 		return Rows("SELECT * FROM Promos WHERE promoName LIKE @p0 OR id = @p1;", "%" + searchTerm + "%", searchTerm);

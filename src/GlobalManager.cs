@@ -406,7 +406,7 @@ public partial class GlobalManager : Node
 
 	public static string[][] GetAllPromos()
 	{
-		Godot.Collections.Array products = (Godot.Collections.Array)dbManager.Call("GetAllProducts");
+		Godot.Collections.Array products = (Godot.Collections.Array)dbManager.Call("GetAllPromos");
 		string[][] result = new string[products.Count][];
 
 		for (int i = 0; i < products.Count; i++)
@@ -415,12 +415,9 @@ public partial class GlobalManager : Node
 			result[i] = new string[]
 			{
 		dict["id"].ToString(),
-		dict["name"].ToString(),
-		dict["buyPrice"].ToString(),
-		dict["sellPrice"].ToString(),
-		dict["productIsService"].ToString(),
-		dict["stock"].ToString(),
-		dict["supplierID"].ToString()
+		dict["promoType"].ToString(),
+		dict["promoName"].ToString(),
+		dict["promoActive"].ToString()
 			};
 		}
 

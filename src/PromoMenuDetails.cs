@@ -112,6 +112,7 @@ public partial class PromoMenuDetails : VBoxContainer
 
         pm3CategorySelector.Selected    = 0;
         pm3ProductID.Value              = 0;
+        pm3ProductID.Editable           = true;
         pm3ProductName.Text             = string.Empty;
         pm3DiscountType.Selected        = 0;
         pm3DiscountAmount.Value         = 0;
@@ -130,6 +131,7 @@ public partial class PromoMenuDetails : VBoxContainer
 
         pm5CategorySelector.Selected    = 0;
         pm5ProductID.Value              = 0;
+        pm5ProductID.Editable           = true;
         pm5ProductName.Text             = string.Empty;
         pm5BuyAmount.Value              = 0;
         pm5DiscountType.Selected        = 0;

@@ -31,6 +31,10 @@ public class PromotionTests
 		Assert.Null(Register(0, () => { form.promoID.Value = 1; form.pm1ProductID.Value = 1; form.pm1BuyX.Value = 1; form.pm1GetX.Value = 2; }));
 		Assert.Equal("ERR_TITLE_2", Register(0, () => { form.promoID.Value = 2; form.pm1ProductID.Value = 9; }));
 		Assert.Equal("ERR_TITLE_12", Register(0, () => { form.pm1CategorySelector.Selected = 1; form.pm1ProductID.Value = 5; }));
+		form.promoSelector.CurrentTab = 2;
+		form.SetPromoCategory(2, 2);
+		promos.ClearNewPromo();
+		Assert.True(form.pm3ProductID.Editable);
 		Assert.Equal("", Register(2, () => { form.pm3ProductID.Value = 2; form.pm3DiscountAmount.Value = 0; }));
 		Assert.Equal("MSG_TITLE_2", Register(2, () => form.pm3DiscountAmount.Value = 10));
 		Assert.Equal("ERR_TITLE_2", Register(3, () => { form.promoID.Value = 3; form.pm4ProductID.Value = 1; form.pm4BuyAmount.Value = 2; form.pm4GiftID.Value = 9; }));
@@ -55,6 +59,7 @@ public class PromotionTests
 		var promos = App.Get<PromosMenu>("PromosMenu");
 		var forms = App.Tree.CurrentScene.GetChildren().OfType<PromoMenuDetails>().ToArray();
 		Assert.Equal(3, forms.Length);
+		Assert.Equal(new[] { new[] { "1", "0", "Three for two", "1" }, new[] { "2", "2", "Cake off", "1" } }, GlobalManager.GetAllPromos());
 
 		promos.editSearchInput.Text = "99";
 		promos.SearchModify();
