@@ -6,6 +6,8 @@ public partial class InventoryMenu : MarginContainer
 {
     private float currentInventoryCost;
     private int currentInventoryStock;
+    private float currentAdjustCost;
+    private int currentAdjustStock;
 
     [ExportCategory("List")]
     [Export] private Node inventoryListMenu;
@@ -215,9 +217,9 @@ public partial class InventoryMenu : MarginContainer
             adjustInvID.Value = long.Parse(product[0]);
             adjustInvName.Text = product[1];
             adjustInvStock.SetValueNoSignal(int.Parse(product[5]));
-            currentInventoryStock = int.Parse(product[5]);
+            currentAdjustStock = int.Parse(product[5]);
             adjustInvCost.SetValueNoSignal(float.Parse(product[2]));
-            currentInventoryCost = float.Parse(product[2]);
+            currentAdjustCost = float.Parse(product[2]);
             adjustInvCostAdjusted.Value = adjustInvCost.Value;
             adjustInvSell.Value = float.Parse(product[3]);
             adjustInventoryMenu.CurrentTab = 1;
@@ -253,7 +255,7 @@ public partial class InventoryMenu : MarginContainer
         GlobalManager.RegisterInventoryMovement(product[0], product[5], adjustInvInput.Value.ToString(), adjustInvNotes.Text);
 
         GlobalManager.UpdateProductToDataBase(product[0], product[0], product[1], adjustInvCostAdjusted.Value.ToString(), adjustInvSell.Value.ToString(), false,
-            (currentInventoryStock + (int)adjustInvInput.Value).ToString(), product[6], null, "0", false, "0", "", "", false, "0", "0", "0.0");
+            (currentAdjustStock + (int)adjustInvInput.Value).ToString(), product[6], null, "0", false, "0", "", "", false, "0", "0", "0.0");
         adjustInventoryMenu.CurrentTab = 0;
         CancelAdjustInventory();
         mainProgram.eventWindow.ShowMessage("MSG_TITLE_7", "MSG_DESC_8");
@@ -261,10 +263,10 @@ public partial class InventoryMenu : MarginContainer
 
     public void CancelAdjustInventory()
     {
-        // Same reset for the adjust tab, so the add and adjust flows do not leak values into each
-        // other through the shared fields.
-        currentInventoryCost = 0;
-        currentInventoryStock = 0;
+        // Same reset for the adjust tab, which keeps its own captured stock and cost apart from
+        // the add tab's.
+        currentAdjustCost = 0;
+        currentAdjustStock = 0;
         adjustInventoryMenu.CurrentTab = 0;
         adjustInventorySearchInput.Text = "";
         InventoryAdjustClearFields();
@@ -306,16 +308,16 @@ public partial class InventoryMenu : MarginContainer
     //Get new stock cost
     public void AdjustInventoryGetNewCost()
     {
-        if (adjustInvInput.Value != 0)
+        if (adjustInvInput.Value != 0 && currentAdjustStock + adjustInvInput.Value != 0)
         {
             // Same weighted average, but here the input can be negative. For example, 10 units at
-            // 5.00 with -4 entered at 5.00 gives (50 - 20) / 6 = 5.00. A zero input keeps the
-            // entered cost.
+            // 5.00 with -4 entered at 5.00 gives (50 - 20) / 6 = 5.00. A zero input, or one that
+            // empties the stock, keeps the entered cost.
             adjustInvCostAdjusted.SetValueNoSignal
                 (MathF.Round(
-                    ((currentInventoryCost * currentInventoryStock) + (float)adjustInvCost.Value * (float)adjustInvInput.Value)
+                    ((currentAdjustCost * currentAdjustStock) + (float)adjustInvCost.Value * (float)adjustInvInput.Value)
                     /
-                    (currentInventoryStock + (float)adjustInvInput.Value)
+                    (currentAdjustStock + (float)adjustInvInput.Value)
                 , 2));
         }
         else

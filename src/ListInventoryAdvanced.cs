@@ -38,11 +38,12 @@ public partial class ListInventoryAdvanced : PanelContainer
 
     /// <summary>
     /// Margin over cost as a percentage: cost 4, sell 5 gives (5-4)/4*100 = 25. Parse uses current
-    /// culture, and zero cost divides by zero, giving Infinity or NaN.
+    /// culture, and a zero cost gives 0 rather than dividing by zero.
     /// </summary>
     private string GetProfits(string inCost, string inSell)
     {
         float costValue = float.Parse(inCost);
+        if (costValue == 0) return "0";
         return MathF.Round(((float.Parse(inSell) - costValue) / costValue) * 100, 2).ToString();
     }
 }

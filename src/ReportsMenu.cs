@@ -131,23 +131,22 @@ public partial class ReportsMenu : MarginContainer
 
 	/// <summary>
 	/// Rebuilds either the daily list or the general list from the first batch of 10 sales. It
-	/// resets both counters, which AddSales uses as its paging offset.
+	/// resets that list's counter, which AddSales uses as its paging offset.
 	/// </summary>
 	public void ListSales(bool fromDaily = false)
 	{
 		string[][] sales;
 		Node listing = salesListMenu;
 
-		salesCounter = 0;
-		dailySalesCounter = 0;
-
 		if (fromDaily)
 		{
+			dailySalesCounter = 0;
 			sales = GlobalManager.GetSalesBatch(10, 0, true);
 			listing = salesListDailyMenu;
 		}
 		else
 		{
+			salesCounter = 0;
 			sales = GlobalManager.GetSalesBatch(10, 0, false);
 			listing = salesListMenu;
 		}

@@ -26,6 +26,8 @@ public class BackOfficeTests
 		App.Type(I + "AddInventorySearchInput", "1");
 		inventory.SearchProductInventoryAdd();
 		Assert.Equal(1, App.Get<TabContainer>(I + "AddInventoryMenu").CurrentTab);
+		App.Type(I + "AdjustInventorySearchInput", "3");
+		inventory.SearchProductInventoryAdjust();
 		App.Set(I + "AddInvInput", 5);
 		App.Set(I + "AddInvCost", 8);
 		inventory.AddInventoryGetNewCost();
@@ -48,13 +50,20 @@ public class BackOfficeTests
 		Assert.Equal("MSG_TITLE_7", App.Message());
 		Assert.Equal("3", GlobalManager.GetProduct("3")[5]);
 		Assert.Equal(new[] { "4", "-1", "Broken" }, GlobalManager.GetAllInventoryMovements()[1].Skip(4));
+		App.Type(I + "AdjustInventorySearchInput", "3");
+		inventory.SearchProductInventoryAdjust();
+		App.Set(I + "AdjustInvInput", -3);
+		inventory.AdjustInventoryGetNewCost();
+		App.Type(I + "AdjustInvNotes", "Sold out");
+		inventory.AdjustInventory();
+		Assert.Equal(new[] { "2.5", "4", "0", "0" }, GlobalManager.GetProduct("3").Skip(2).Take(4));
 
 		for (int i = 0; i < 10; i++) GlobalManager.RegisterInventoryMovement("1", "15", "1", "Count " + i);
 		inventory.ListInventoryMovements();
 		Assert.Equal(10, App.Get<Node>(I + "InventoryMovementsMenu").GetChildCount());
 		Assert.Equal("Count 9", Labels(I + "InventoryMovementsMenu", "Organizer/Notes/Value")[0]);
 		inventory.AddInventoryMovements();
-		Assert.Equal(new[] { "Broken", "Entrada de inventario" }, Labels(I + "InventoryMovementsMenu", "Organizer/Notes/Value").Skip(10));
+		Assert.Equal(new[] { "Sold out", "Broken", "Entrada de inventario" }, Labels(I + "InventoryMovementsMenu", "Organizer/Notes/Value").Skip(10));
 	}
 
 	[Fact]
@@ -110,5 +119,10 @@ public class BackOfficeTests
 		Assert.Equal(10, App.Get<Node>(R + "SalesListMenu").GetChildCount());
 		reports.AddSales();
 		Assert.Equal(new[] { "4", "3", "2", "1" }, Labels(R + "SalesListMenu", "Organizer/ID/Value").Skip(10));
+		reports.GetDailySales();
+		reports.ListSales();
+		reports.AddSales(true);
+		App.Frames();
+		Assert.Equal(13, App.Get<Node>(R + "SalesListDailyMenu").GetChildCount());
 	}
 }
