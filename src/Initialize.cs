@@ -170,11 +170,11 @@ public partial class Initialize : Control
 			GoToOutOfBoxExperience();
 			return;
 		}
-		if(userFiles.Length ==1)
+		if(validUsers.Count ==1)
 		{
 			if (GlobalManager.skipLogin)
 			{
-				string userFile = userFiles[0];
+				string userFile = validUsers[0].path;
 				ConfigFile config2 = new ConfigFile();
 				string fileName = Path.GetFileNameWithoutExtension(userFile);
 				Error userLoadResult = config2.LoadEncryptedPass(userFile, "MES-USER" + fileName);

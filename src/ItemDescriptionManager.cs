@@ -153,8 +153,9 @@ public partial class ItemDescriptionManager : Window
 			return GlobalManager.GetDepartment(id)[1];
 			
 		}
-		// An unknown ID of 0 gives an empty name. A non-numeric ID makes long.Parse throw.
-		if (long.Parse(id) != 0)
+		// An unknown ID of 0, or an empty one, gives an empty name. A non-numeric ID makes
+		// long.Parse throw.
+		if (id != string.Empty && long.Parse(id) != 0)
 			return TranslationServer.Translate("ERR_TITLE_12");
 		return "";
 	}

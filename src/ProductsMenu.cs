@@ -384,9 +384,9 @@ public partial class ProductsMenu : Node
         }
         else
         {
-            // An unknown non-zero ID shows a translated "not found" text, while 0 means none is
-            // chosen and gives an empty name. long.Parse throws on non-numeric text.
-            if(long.Parse(id)!=0)
+            // An unknown non-zero ID shows a translated "not found" text, while 0 or an empty ID
+            // means none is chosen and gives an empty name. long.Parse throws on non-numeric text.
+            if(id!=string.Empty && long.Parse(id)!=0)
                 return TranslationServer.Translate("ERR_TITLE_12");
             else
                 return "";
@@ -527,6 +527,10 @@ public partial class ProductsMenu : Node
             deleteProductID.Value = long.Parse(productData[0]);
             deleteProductName.Text = productData[1];
             deleteProductDepartment.Text = GetDepartmentName(productData[12]);
+            string[] providerData = GlobalManager.DoesProviderExist(productData[6]) ? GlobalManager.GetProvider(productData[6]) : new string[] { "", "", "", "" };
+            deleteProductProviderName.Text = providerData[1];
+            deleteProductProviderPhone.Text = providerData[2];
+            deleteProductProviderEmail.Text = providerData[3];
 
             if (bool.Parse(productData[7])){
                  deleteProductPicture.Texture = GlobalManager.GetProductImage(deleteProductID.Value.ToString());

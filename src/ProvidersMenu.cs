@@ -123,14 +123,16 @@ public partial class ProvidersMenu : MarginContainer{
 			// first, so a non-numeric value that it accepts would throw at this parse.
 			updateProviderOriginalID = Int64.Parse(updateProviderSearchInput.Text);
 
-            // Fields are read by position: 0 ID, 1 name, 2 phone, 3 email, 4 notes. Address and
-            // banking are not loaded back into the edit form.
+            // Fields are read by position: 0 ID, 1 name, 2 phone, 3 email, 4 notes, 5 address, 6
+            // banking.
             string[] searchResult = GlobalManager.GetProvider(updateProviderSearchInput.Text);
 			updateProviderID.Value = Int64.Parse(searchResult[0]);
 			updateProviderName.Text = searchResult[1];
             updateProviderPhone.Text = searchResult[2];
             updateProviderEmail.Text = searchResult[3];
             updateProviderNotes.Text = searchResult[4];
+            updateProviderAddress.Text = searchResult[5];
+            updateProviderBanking.Text = searchResult[6];
 
 			// Tab 1 holds the edit form and tab 0 holds the search form; CancelUpdateProvider
 			// returns to tab 0.

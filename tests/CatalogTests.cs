@@ -218,6 +218,7 @@ public class CatalogTests
 		App.Set(V + "RegisterProviderID", 4);
 		App.Type(V + "RegisterProviderName", "Leaf Co");
 		App.Type(V + "RegisterProviderPhone", "555");
+		App.Type(V + "RegisterProviderAddress", "1 Main St");
 		providers.RegisterProvider();
 		Assert.Equal("MSG_TITLE_4", App.Message());
 		App.Set(V + "RegisterProviderID", 4);
@@ -229,7 +230,7 @@ public class CatalogTests
 		App.Type(V + "UpdateProviderPhone", "556");
 		providers.UpdateProvider();
 		Assert.Equal("MSG_TITLE_5", App.Message());
-		Assert.Equal("556", GlobalManager.GetProvider("4")[2]);
+		Assert.Equal(new[] { "556", "", "", "1 Main St" }, GlobalManager.GetProvider("4").Skip(2).Take(4));
 		providers.ListAllProviders();
 		Assert.Equal("Leaf Co", App.Get<Node>(V + "ProviderListMenu").GetChild(0).GetNode<Label>("Organizer/Name/Value").Text);
 		App.Type(V + "DeleteProviderSearchInput", "8");
