@@ -295,7 +295,7 @@ public partial class ProductsMenu : Node
             // price, 15 threshold.
             updateProductID.Value = long.Parse(productData[0]);
             updateProductName.Text = productData[1];
-            updateProductDepartmentID.Value = long.Parse(productData[12]);
+            updateProductDepartmentID.Value = productData[12] == string.Empty ? 0 : long.Parse(productData[12]);
             updateProductDepartment.Text = GetDepartmentName(productData[12]);
 
             //Load Picture
