@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Collections.Generic;
 
 public partial class GlobalManager : Node
 {

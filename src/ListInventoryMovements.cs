@@ -1,8 +1,6 @@
 using Godot;
 using System;
 using System.Globalization;
-using System.Reflection.Metadata.Ecma335;
-using System.Text.Json;
 
 public partial class ListInventoryMovements : PanelContainer
 {

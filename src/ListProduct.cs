@@ -1,10 +1,5 @@
 using Godot;
 using System;
-using System.Reflection.Metadata.Ecma335;
-using System.Runtime.ExceptionServices;
-using System.Text.Json;
-using static System.Formats.Asn1.AsnWriter;
-using static System.Net.Mime.MediaTypeNames;
 
 public partial class ListProduct : PanelContainer
 {

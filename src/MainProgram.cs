@@ -1,7 +1,5 @@
 using Godot;
 using System;
-using System.Security.Cryptography;
-using System.Text.Json;
 
 public partial class MainProgram : Godot.Control
 {

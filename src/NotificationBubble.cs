@@ -1,5 +1,4 @@
 using Godot;
-using System.Text.Json;
 
 public partial class NotificationBubble : Control
 {

@@ -1,5 +1,4 @@
 using Godot;
-using System.Runtime.Intrinsics.Arm;
 
 public partial class SearchProductWindow : Window
 {
