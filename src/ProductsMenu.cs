@@ -227,10 +227,10 @@ public partial class ProductsMenu : Node
     public void RegisterProductsGetProfits(bool isWholesale=false){
     // We use sell and profits because sell and profit on this contexts depends on the tax rate
         if(!isWholesale){
-            registerProductProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)registerProductBuyPrice.Value, (float)registerProductSellPrice.Value, (float)registerProductTax.Value));
+            registerProductProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)registerProductBuyPrice.Value, (float)registerProductSellPrice.Value, (float)registerProductTax.Value));
         }
         else{
-            registerProductWholesaleProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)registerProductBuyPrice.Value, (float)registerProductWholesalePrice.Value, (float)registerProductTax.Value));
+            registerProductWholesaleProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)registerProductBuyPrice.Value, (float)registerProductWholesalePrice.Value, (float)registerProductTax.Value));
         }
     }
 
@@ -241,10 +241,10 @@ public partial class ProductsMenu : Node
     /// </summary>
     public void RegisterProductsGetSellPrice(bool isWholesale=false){
         if(!isWholesale){
-            registerProductSellPrice.SetValueNoSignal((float)mainProgram.ConvertProfitToSell((float)registerProductBuyPrice.Value, (float)registerProductProfits.Value, (float)registerProductTax.Value));
+            registerProductSellPrice.SetValueNoSignal(mainProgram.ConvertProfitToSell((float)registerProductBuyPrice.Value, (float)registerProductProfits.Value, (float)registerProductTax.Value));
         }
         else{
-            registerProductWholesalePrice.SetValueNoSignal((float)mainProgram.ConvertProfitToSell((float)registerProductBuyPrice.Value, (float)registerProductWholesaleProfits.Value, (float)registerProductTax.Value));
+            registerProductWholesalePrice.SetValueNoSignal(mainProgram.ConvertProfitToSell((float)registerProductBuyPrice.Value, (float)registerProductWholesaleProfits.Value, (float)registerProductTax.Value));
         }
     }
 
@@ -400,19 +400,19 @@ public partial class ProductsMenu : Node
     public void UpdateProductsGetProfits(bool isWholesale=false){
     // We use sell and profits because sell and profit on this contexts depends on the tax rate
         if(!isWholesale){
-            updateProductProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)updateProductBuyPrice.Value, (float)updateProductSellPrice.Value, (float)updateProductTax.Value));
+            updateProductProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)updateProductBuyPrice.Value, (float)updateProductSellPrice.Value, (float)updateProductTax.Value));
         }
         else{
-            updateProductWholesaleProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)updateProductBuyPrice.Value, (float)updateProductWholesalePrice.Value, (float)updateProductTax.Value));
+            updateProductWholesaleProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)updateProductBuyPrice.Value, (float)updateProductWholesalePrice.Value, (float)updateProductTax.Value));
         }
     }
 
     public void UpdateProductsGetSellPrice(bool isWholesale=false){
         if(!isWholesale){
-                    updateProductSellPrice.SetValueNoSignal((float)mainProgram.ConvertProfitToSell((float)updateProductBuyPrice.Value, (float)updateProductProfits.Value, (float)updateProductTax.Value));
+                    updateProductSellPrice.SetValueNoSignal(mainProgram.ConvertProfitToSell((float)updateProductBuyPrice.Value, (float)updateProductProfits.Value, (float)updateProductTax.Value));
         }
         else{
-            updateProductWholesalePrice.SetValueNoSignal((float)mainProgram.ConvertProfitToSell((float)updateProductBuyPrice.Value, (float)updateProductWholesaleProfits.Value, (float)updateProductTax.Value));
+            updateProductWholesalePrice.SetValueNoSignal(mainProgram.ConvertProfitToSell((float)updateProductBuyPrice.Value, (float)updateProductWholesaleProfits.Value, (float)updateProductTax.Value));
         }
     }
 
@@ -620,10 +620,10 @@ public partial class ProductsMenu : Node
     public void DeleteProductsGetProfits(bool isWholesale=false){
     // We use sell and profits because sell and profit on this contexts depends on the tax rate
         if(!isWholesale){
-            deleteProductProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)deleteProductBuyPrice.Value, (float)deleteProductSellPrice.Value, (float)deleteProductTax.Value));
+            deleteProductProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)deleteProductBuyPrice.Value, (float)deleteProductSellPrice.Value, (float)deleteProductTax.Value));
         }
         else{
-            deleteProductWholesaleProfits.SetValueNoSignal((float)mainProgram.ConvertSellToProfits((float)deleteProductBuyPrice.Value, (float)deleteProductWholesalePrice.Value, (float)deleteProductTax.Value));
+            deleteProductWholesaleProfits.SetValueNoSignal(mainProgram.ConvertSellToProfits((float)deleteProductBuyPrice.Value, (float)deleteProductWholesalePrice.Value, (float)deleteProductTax.Value));
         }
     }
 

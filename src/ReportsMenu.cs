@@ -121,9 +121,9 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", otherCounter }
 		};
 
-		((GodotObject)dailyPaymentsChart).Set("center_text", "$" + total.ToString());
-		((GodotObject)dailyPaymentsChart).Call("set_new_data", payments);
-		((GodotObject)dailyPaymentsTypeChart).Call("set_new_data", cashiers);
+		dailyPaymentsChart.Set("center_text", "$" + total.ToString());
+		dailyPaymentsChart.Call("set_new_data", payments);
+		dailyPaymentsTypeChart.Call("set_new_data", cashiers);
 
 		// After a daily refresh the daily list is rebuilt from its first batch.
 		ListSales(true);
@@ -419,7 +419,7 @@ public partial class ReportsMenu : MarginContainer
 		data.Add(coordsTotal);
 		data.Add(coordsProfit);
 
-		((GodotObject)salesChart).Call("get_weekly_sales", data[0], data[1]);
+		salesChart.Call("get_weekly_sales", data[0], data[1]);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -445,9 +445,9 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", otherCounter }
 		};
 
-		((GodotObject)generalPaymentsChart).Set("center_text", "$" + total.ToString());
-		((GodotObject)generalPaymentsChart).Call("set_new_data", payments);
-		((GodotObject)generalPaymentsTypeChart).Call("set_new_data", cashiers);
+		generalPaymentsChart.Set("center_text", "$" + total.ToString());
+		generalPaymentsChart.Call("set_new_data", payments);
+		generalPaymentsTypeChart.Call("set_new_data", cashiers);
 	}
 
 	/// <summary>
@@ -525,7 +525,7 @@ public partial class ReportsMenu : MarginContainer
 			coordsProfit.Add(new Vector2(i + 1, weeklyProfits[i]));
 		}
 
-		((GodotObject)salesChart).Call("get_last_7_days_sales", coordsTotal, coordsProfit);
+		salesChart.Call("get_last_7_days_sales", coordsTotal, coordsProfit);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -551,9 +551,9 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", otherCounter }
 		};
 
-		((GodotObject)generalPaymentsChart).Set("center_text", "$" + total.ToString());
-		((GodotObject)generalPaymentsChart).Call("set_new_data", payments);
-		((GodotObject)generalPaymentsTypeChart).Call("set_new_data", cashiers);
+		generalPaymentsChart.Set("center_text", "$" + total.ToString());
+		generalPaymentsChart.Call("set_new_data", payments);
+		generalPaymentsTypeChart.Call("set_new_data", cashiers);
 	}
 
 	/// <summary>
@@ -638,7 +638,7 @@ public partial class ReportsMenu : MarginContainer
 		data.Add(coordsTotal);
 		data.Add(coordsProfit);
 
-		((GodotObject)salesChart).Call("get_monthly_sales", data[0], data[1], daysInMonth);
+		salesChart.Call("get_monthly_sales", data[0], data[1], daysInMonth);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -664,9 +664,9 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", otherCounter }
 		};
 
-		((GodotObject)generalPaymentsChart).Set("center_text", "$" + total.ToString());
-		((GodotObject)generalPaymentsChart).Call("set_new_data", payments);
-		((GodotObject)generalPaymentsTypeChart).Call("set_new_data", cashiers);
+		generalPaymentsChart.Set("center_text", "$" + total.ToString());
+		generalPaymentsChart.Call("set_new_data", payments);
+		generalPaymentsTypeChart.Call("set_new_data", cashiers);
 	}
 
 	/// <summary>
@@ -750,7 +750,7 @@ public partial class ReportsMenu : MarginContainer
 		data.Add(coordsTotal);
 		data.Add(coordsProfit);
 
-		((GodotObject)salesChart).Call("get_yearly_sales", data[0], data[1]);
+		salesChart.Call("get_yearly_sales", data[0], data[1]);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -776,8 +776,8 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", otherCounter }
 		};
 
-		((GodotObject)generalPaymentsChart).Set("center_text", "$" + total.ToString());
-		((GodotObject)generalPaymentsChart).Call("set_new_data", payments);
-		((GodotObject)generalPaymentsTypeChart).Call("set_new_data", cashiers);
+		generalPaymentsChart.Set("center_text", "$" + total.ToString());
+		generalPaymentsChart.Call("set_new_data", payments);
+		generalPaymentsTypeChart.Call("set_new_data", cashiers);
 	}
 }
