@@ -542,7 +542,7 @@ public partial class ConfigMenu : MarginContainer {
 	}
 
 	public void DownloadUpdate() {
-		OS.ShellOpen($"https://vendor-site.example/me-stock/download");
+		OS.ShellOpen("https://vendor-site.example/me-stock/download");
 	}
 
 	public void OpenBuyLink() {

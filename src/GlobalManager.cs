@@ -242,8 +242,7 @@ public partial class GlobalManager : Node
 	}
 	public static bool DoesProductExist(string id)
 	{
-		bool result = (bool)dbManager.Call("DoesProductExist", id);
-		if (result) { return true; } else { return false; }
+		return (bool)dbManager.Call("DoesProductExist", id);
 	}
 
 	public static int GetLatestProductID()
@@ -324,8 +323,7 @@ public partial class GlobalManager : Node
 	}
 	public static bool DoesDepartmentExist(string id)
 	{
-		bool result = (bool)dbManager.Call("DoesDepartmentExist", id);
-		if (result) { return true; } else { return false; }
+		return (bool)dbManager.Call("DoesDepartmentExist", id);
 	}
 
 	public static int GetLatestDepartmentID()
@@ -389,8 +387,7 @@ public partial class GlobalManager : Node
 	}
 	public static bool DoesPromoExist(string id)
 	{
-		bool result = (bool)dbManager.Call("DoesPromoExist", id);
-		if (result) { return true; } else { return false; }
+		return (bool)dbManager.Call("DoesPromoExist", id);
 	}
 
 	public static int GetLatestPromoID()
@@ -473,8 +470,7 @@ public partial class GlobalManager : Node
 	//PROVIDER RELATED
 	public static bool DoesProviderExist(string id)
 	{
-		bool result = (bool)dbManager.Call("DoesProviderExist", id);
-		if (result) { return true; } else { return false; }
+		return (bool)dbManager.Call("DoesProviderExist", id);
 	}
 	public static void RegisterProviderToDataBase(string id, string name, string phone, string email, string notes, string address, string banking)
 	{
@@ -595,8 +591,7 @@ public partial class GlobalManager : Node
 
 	public static bool DoesSaleExist(string saleID)
 	{
-		bool result = (bool)dbManager.Call("DoesSaleExist", saleID);
-		if (result) { return true; } else { return false; }
+		return (bool)dbManager.Call("DoesSaleExist", saleID);
 	}
 	public static string[] GetSale(string saleID)
 	{

@@ -68,8 +68,7 @@ public partial class InventoryMenu : MarginContainer
             {
                 var instance = (ListInventory)inventoryListing.Instantiate();
                 inventoryListMenu.AddChild(instance);
-                string[] getProduct = product;
-                GD.Print(getProduct);
+                GD.Print(product);
                 instance.GetData(product[0], product[1], product[3], product[6]);
             }
         }
@@ -99,7 +98,6 @@ public partial class InventoryMenu : MarginContainer
                 // into the admin total.
                 float cost = float.Parse(product[2]) * float.Parse(product[6]);
                 totalCost = totalCost + cost;
-                MathF.Round(totalCost, 2);
                 totalQuantity = totalQuantity + int.Parse(product[6]);
             }
         }
@@ -365,8 +363,7 @@ public partial class InventoryMenu : MarginContainer
         int offset = inventoryMovementsCounter;
         string[][] inventoryMovements = GlobalManager.GetInventoryMovementsBatch(10, offset);
 
-        var currMenu = inventoryMovementsMenu;
-        var children = currMenu.GetChildren();
+        var children = inventoryMovementsMenu.GetChildren();
         Node loadMore = null;
 
         foreach (Node node in children)
@@ -379,12 +376,12 @@ public partial class InventoryMenu : MarginContainer
         foreach (string[] inventoryMovement in inventoryMovements)
         {
             var instance = (ListInventoryMovements)inventoryMovementsListing.Instantiate();
-            currMenu.AddChild(instance);
+            inventoryMovementsMenu.AddChild(instance);
             instance.GetData(inventoryMovement[0], inventoryMovement[1],
                 inventoryMovement[2], inventoryMovement[3], inventoryMovement[4], inventoryMovement[5], inventoryMovement[6]);
             inventoryMovementsCounter++;
             // Keeps the load-more control below the rows that were just appended.
-            currMenu.MoveChild(loadMore, currMenu.GetChildCount());
+            inventoryMovementsMenu.MoveChild(loadMore, inventoryMovementsMenu.GetChildCount());
         }
 
     }

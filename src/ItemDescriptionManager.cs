@@ -56,7 +56,7 @@ public partial class ItemDescriptionManager : Window
 		productCategoryLabel.Text = GetDepartmentName(Product[12]);
 		productCostLabel.Text = "$" + Product[2];
 		productSellLabel.Text = "$" + Product[3];
-		productTaxLabel.Text = Product[8].ToString() + "%";
+		productTaxLabel.Text = Product[8] + "%";
 		productProfitsLabel.Text = ProductsGetProfits(
 			ParseFloat(Product[2]),
 			ParseFloat(Product[3]),

@@ -22,7 +22,7 @@ public partial class NotificationBubble : Control
         if (newColor.A < 1f) {
             // Alpha rises by one per second, so the fade-in takes about one second from zero;
             // processing then stops until closed.
-            newColor.A += (float)(delta * 1);
+            newColor.A += (float)delta;
             notificationBubble.Modulate = newColor;
         }
         else SetProcess(false);

@@ -86,7 +86,7 @@ public partial class NotificationsManager : Control
             // This manager is created outside the scene tree, so the bubble it adds is not shown
             // with the others.
             new NotificationsManager().EmitNotification(new Notification{Title = (string)TranslationServer.Translate("ERR_TITLE_10"), Message = (string)TranslationServer.Translate("ERR_DESC_15") + e.Message, User = GlobalManager.loggedUserID});
-        };
+        }
     }
 
     public static void AddNotification(Notification notification)

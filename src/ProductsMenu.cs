@@ -142,7 +142,7 @@ public partial class ProductsMenu : Node
         registerProductWholesaleProfits.SetValueNoSignal(0);
         registerProductWholesaleThreshold.Value = 0;
         registerProductIsService.ButtonPressed = false;
-        registerProductInventory.Value = 0; ;
+        registerProductInventory.Value = 0;
         registerProductProviderId.Value = 0;
         registerProductProviderName.Text = "";
         registerProductProviderPhone.Text = "";
@@ -478,7 +478,7 @@ public partial class ProductsMenu : Node
         updateProductWholesaleProfits.SetValueNoSignal(0);
         updateProductWholesaleThreshold.Value = 0;
         updateProductIsService.ButtonPressed = false;
-        updateProductInventory.Value = 0; ;
+        updateProductInventory.Value = 0;
         updateProductProviderId.Value = 0;
         updateProductProviderName.Text = "";
         updateProductProviderPhone.Text = "";
@@ -605,7 +605,7 @@ public partial class ProductsMenu : Node
         deleteProductWholesaleProfits.SetValueNoSignal(0);
         deleteProductWholesaleThreshold.Value = 0;
         deleteProductIsService.ButtonPressed = false;
-        deleteProductInventory.Value = 0; ;
+        deleteProductInventory.Value = 0;
         deleteProductProviderName.Text = "";
         deleteProductProviderPhone.Text = "";
         deleteProductProviderEmail.Text = "";

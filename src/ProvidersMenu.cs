@@ -77,9 +77,7 @@ public partial class ProvidersMenu : MarginContainer{
 	public void RegisterProvider(){
 		// SpinBox.Value is a double, so the ID string is its ToString form, for example 42 gives
 		// "42".
-		bool providerCheckStatus = GlobalManager.DoesProviderExist(registerProviderID.Value.ToString());
-
-		if(!providerCheckStatus){
+		if(!GlobalManager.DoesProviderExist(registerProviderID.Value.ToString())){
 			GlobalManager.RegisterProviderToDataBase(
 				registerProviderID.Value.ToString(), 
 				registerProviderName.Text,
@@ -115,9 +113,7 @@ public partial class ProvidersMenu : MarginContainer{
 	//Update Providers
 
 	public void SearchProviderModify(){
-		bool providerCheckStatus = GlobalManager.DoesProviderExist(updateProviderSearchInput.Text);
-
-		if(providerCheckStatus){
+		if(GlobalManager.DoesProviderExist(updateProviderSearchInput.Text)){
 			// The search text must parse as Int64 here; DoesProviderExist runs on the raw text
 			// first, so a non-numeric value that it accepts would throw at this parse.
 			updateProviderOriginalID = Int64.Parse(updateProviderSearchInput.Text);
@@ -146,9 +142,7 @@ public partial class ProvidersMenu : MarginContainer{
 	/// selects the row, and the spin box value becomes its new ID.
 	/// </summary>
 	public void UpdateProvider(){
-		bool providerCheckStatus = GlobalManager.DoesProviderExist(updateProviderOriginalID.ToString());
-
-		if(providerCheckStatus){
+		if(GlobalManager.DoesProviderExist(updateProviderOriginalID.ToString())){
 			GlobalManager.UpdateProviderToDataBase(
 				updateProviderOriginalID.ToString(),
 			    updateProviderID.Value.ToString(),
@@ -183,9 +177,7 @@ public partial class ProvidersMenu : MarginContainer{
 	//Delete Providers
 
 	public void SearchProviderDelete(){
-		bool providerCheckStatus = GlobalManager.DoesProviderExist(deleteProviderSearchInput.Text);
-
-		if (providerCheckStatus){
+		if (GlobalManager.DoesProviderExist(deleteProviderSearchInput.Text)){
 			string[] provider = GlobalManager.GetProvider(deleteProviderSearchInput.Text);
 			deleteProviderID.Value = Int64.Parse(provider[0]);
 			deleteProviderName.Text = provider[1];

@@ -346,7 +346,7 @@ public partial class ReportsMenu : MarginContainer
 		{
 			saleCounter += 1;
 			
-			DateTime date = DateTime.Parse(sale[1].ToString());
+			DateTime date = DateTime.Parse(sale[1]);
 			int dayOfWeek = (int)date.DayOfWeek;
 			// DayOfWeek counts Sunday as 0, so Sunday is moved to 7. This gives Monday=1 …
 			// Sunday=7, and dayOfWeek - 1 is a Monday-based index. For example, a Wednesday sale
@@ -388,7 +388,6 @@ public partial class ReportsMenu : MarginContainer
 			}
 		}
 
-		Godot.Collections.Array data = new Godot.Collections.Array();
 		Godot.Collections.Array<Vector2> coordsTotal = new Godot.Collections.Array<Vector2>();
 		Godot.Collections.Array<Vector2> coordsProfit = new Godot.Collections.Array<Vector2>();
 
@@ -416,10 +415,7 @@ public partial class ReportsMenu : MarginContainer
 			coordsProfit.Add(pad2);
 		}
 
-		data.Add(coordsTotal);
-		data.Add(coordsProfit);
-
-		salesChart.Call("get_weekly_sales", data[0], data[1]);
+		salesChart.Call("get_weekly_sales", coordsTotal, coordsProfit);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -482,7 +478,7 @@ public partial class ReportsMenu : MarginContainer
 		{
 			saleCounter += 1;
 
-			DateTime saleDate = DateTime.Parse(sale[1].ToString()).Date;
+			DateTime saleDate = DateTime.Parse(sale[1]).Date;
 			// Both sides are truncated to midnight, so the difference counts whole calendar days
 			// regardless of the time of sale. A sale at 23:59 yesterday is 1 day ago, not 0.
 			int daysAgo = (int)(today - saleDate).TotalDays;
@@ -589,7 +585,7 @@ public partial class ReportsMenu : MarginContainer
 		{
 			saleCounter++;
 
-			DateTime date = DateTime.Parse(sale[1].ToString());
+			DateTime date = DateTime.Parse(sale[1]);
 			int day = date.Day;
 
 			float saleAmount = float.Parse(sale[2]);
@@ -612,7 +608,6 @@ public partial class ReportsMenu : MarginContainer
 			}
 		}
 
-		Godot.Collections.Array data = new Godot.Collections.Array();
 		Godot.Collections.Array<Vector2> coordsTotal = new Godot.Collections.Array<Vector2>();
 		Godot.Collections.Array<Vector2> coordsProfit = new Godot.Collections.Array<Vector2>();
 
@@ -635,10 +630,7 @@ public partial class ReportsMenu : MarginContainer
 			coordsProfit.Add(pad2);
 		}
 
-		data.Add(coordsTotal);
-		data.Add(coordsProfit);
-
-		salesChart.Call("get_monthly_sales", data[0], data[1], daysInMonth);
+		salesChart.Call("get_monthly_sales", coordsTotal, coordsProfit, daysInMonth);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();
@@ -700,12 +692,12 @@ public partial class ReportsMenu : MarginContainer
 		{
 			saleCounter++;
 
-			DateTime date = DateTime.Parse(sale[1].ToString());
+			DateTime date = DateTime.Parse(sale[1]);
 			// Month is 1-12, so month - 1 is the slot for that month.
 			int day = date.Month;
 
-			float saleAmount = float.Parse(sale[2].ToString());
-			float profitAmount = float.Parse(sale[3].ToString());
+			float saleAmount = float.Parse(sale[2]);
+			float profitAmount = float.Parse(sale[3]);
 			float taxAmount = float.Parse(sale[6]);
 
 			monthlyTotals[day - 1] += saleAmount;
@@ -724,7 +716,6 @@ public partial class ReportsMenu : MarginContainer
 			}
 		}
 
-		Godot.Collections.Array data = new Godot.Collections.Array();
 		Godot.Collections.Array<Vector2> coordsTotal = new Godot.Collections.Array<Vector2>();
 		Godot.Collections.Array<Vector2> coordsProfit = new Godot.Collections.Array<Vector2>();
 
@@ -747,10 +738,7 @@ public partial class ReportsMenu : MarginContainer
 			coordsProfit.Add(pad2);
 		}
 
-		data.Add(coordsTotal);
-		data.Add(coordsProfit);
-
-		salesChart.Call("get_yearly_sales", data[0], data[1]);
+		salesChart.Call("get_yearly_sales", coordsTotal, coordsProfit);
 		generalTotal.Text = "$" + MathF.Round(total, 2).ToString();
 		generalProfits.Text = "$" + (GlobalManager.isDemoMode ? MathF.Round(profits, 2) : MathF.Round(profits - taxes, 2));
 		generalTax.Text = GlobalManager.isDemoMode ? "$0.00" : "$" + MathF.Round(taxes, 2).ToString();

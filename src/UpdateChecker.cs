@@ -16,8 +16,7 @@ public class UpdateChecker
         {
             var response = await client.GetAsync(versionUrl);
             response.EnsureSuccessStatusCode();
-            string versionToReturn = await response.Content.ReadAsStringAsync();
-            return versionToReturn;
+            return await response.Content.ReadAsStringAsync();
         }
         catch (Exception ex)
         {
