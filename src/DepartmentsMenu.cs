@@ -139,7 +139,7 @@ public partial class DepartmentsMenu : ScrollContainer
 
 	public void List()
 	{
-		string[][] departmentsAmount = GlobalManager.GetAllDepartments();
+		string[][] departments = GlobalManager.GetAllDepartments();
 
 		// QueueFree removes old cards at frame end, so they still sit beside the new ones until
 		// then.
@@ -148,7 +148,7 @@ public partial class DepartmentsMenu : ScrollContainer
 			child.QueueFree();
 		}
 
-		foreach (string[] data in departmentsAmount)
+		foreach (string[] data in departments)
 		{
 			ListDepartment card = (ListDepartment)departmentListing.Instantiate();
 			departmentListMenu.AddChild(card);

@@ -402,12 +402,12 @@ public partial class GlobalManager : Node
 
 	public static string[][] GetAllPromos()
 	{
-		Godot.Collections.Array products = (Godot.Collections.Array)dbManager.Call("GetAllPromos");
-		string[][] result = new string[products.Count][];
+		Godot.Collections.Array promos = (Godot.Collections.Array)dbManager.Call("GetAllPromos");
+		string[][] result = new string[promos.Count][];
 
-		for (int i = 0; i < products.Count; i++)
+		for (int i = 0; i < promos.Count; i++)
 		{
-			var dict = (Godot.Collections.Dictionary)products[i];
+			var dict = (Godot.Collections.Dictionary)promos[i];
 			result[i] = new string[]
 			{
 		dict["id"].ToString(),

@@ -25,8 +25,8 @@ public partial class ListSales : PanelContainer
         id.Text = newID;
         // Input must be exactly yyyy-MM-dd or ParseExact throws; for example 2024-03-05 shows as
         // 05/mar/2024 under es-ES.
-        DateTime fechadehoy = DateTime.ParseExact(newDate, "yyyy-MM-dd", CultureInfo.InvariantCulture);
-        date.Text = fechadehoy.ToString("dd/MMM/yyyy", new CultureInfo("es-ES"));
+        DateTime saleDate = DateTime.ParseExact(newDate, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        date.Text = saleDate.ToString("dd/MMM/yyyy", new CultureInfo("es-ES"));
         sell.Text = "$" + newSell;
         profits.Text = "$" + newProfits;
 

@@ -137,7 +137,7 @@ public partial class OutOfBox : Window
 				nextButton.Text = "ACT_FINISH";
 				break;
 			case 5:
-				var p = new ConfigFile();
+				var config = new ConfigFile();
 				GlobalManager.shopName = shopNameInput.Text;
 				GlobalManager.shopPhone = shopPhoneInput.Text;
 				GlobalManager.shopAddress = shopAddressInput.Text;
@@ -145,25 +145,25 @@ public partial class OutOfBox : Window
 				GlobalManager.skipLogin = skipLoginButton.ButtonPressed;
 				GlobalManager.useOnlyInventory = useOnlyInventoryButton.ButtonPressed;
 
-				p.SetValue("ShopInfo", "ShopName", GlobalManager.shopName);
-				p.SetValue("ShopInfo", "ShopPhone", GlobalManager.shopPhone);
-				p.SetValue("ShopInfo", "ShopAddress", GlobalManager.shopAddress);
-				p.SetValue("Global", "language",GlobalManager.lang);
-				p.SetValue("Global", "defaultTAX", GlobalManager.defaultTAX);
-				p.SetValue("Global", "skipLogin", GlobalManager.skipLogin);
-				p.SetValue("Global", "useOnlyInventory", GlobalManager.useOnlyInventory);
-				p.SetValue("Update", "autoUpdate", true);
-				p.SetValue("Update", "autoUpgrade", false);
-				p.SaveEncryptedPass("user://config.bin", "MES-CONFIG");
+				config.SetValue("ShopInfo", "ShopName", GlobalManager.shopName);
+				config.SetValue("ShopInfo", "ShopPhone", GlobalManager.shopPhone);
+				config.SetValue("ShopInfo", "ShopAddress", GlobalManager.shopAddress);
+				config.SetValue("Global", "language",GlobalManager.lang);
+				config.SetValue("Global", "defaultTAX", GlobalManager.defaultTAX);
+				config.SetValue("Global", "skipLogin", GlobalManager.skipLogin);
+				config.SetValue("Global", "useOnlyInventory", GlobalManager.useOnlyInventory);
+				config.SetValue("Update", "autoUpdate", true);
+				config.SetValue("Update", "autoUpgrade", false);
+				config.SaveEncryptedPass("user://config.bin", "MES-CONFIG");
 
 				Directory.CreateDirectory(ProjectSettings.GlobalizePath("user://usr"));
 				SaveAllUsers();
 				
-				var c = new ConfigFile();
-				c.SetValue("UserData", "name", adminName.Text);
-				c.SetValue("UserData", "password", adminPsw.Text);
-				c.SetValue("UserData", "isAdmin", true);
-				c.SaveEncryptedPass("user://usr/"  + adminUser.Text + ".bin", "MES-USER" + adminUser.Text);
+				var adminConfig = new ConfigFile();
+				adminConfig.SetValue("UserData", "name", adminName.Text);
+				adminConfig.SetValue("UserData", "password", adminPsw.Text);
+				adminConfig.SetValue("UserData", "isAdmin", true);
+				adminConfig.SaveEncryptedPass("user://usr/"  + adminUser.Text + ".bin", "MES-USER" + adminUser.Text);
 
 				GetTree().Quit();
 				return;
@@ -182,16 +182,16 @@ public partial class OutOfBox : Window
 
 		for(int i = 0; i < userCount - 1; i++)
 		{
-			var uI = (RegisterUserInput)userList.GetChild(i);
-			var uFN = uI.fullName.Text;
-			var uU = uI.userName.Text;
-			var uP = uI.password.Text;
-			var u_isAdmin = uI.isAdmin.ButtonPressed;
-			var c = new ConfigFile();
-			c.SetValue("UserData", "name", uFN);
-			c.SetValue("UserData", "password", uP);
-			c.SetValue("UserData", "isAdmin", u_isAdmin);
-			c.SaveEncryptedPass("user://usr/"  + uU + ".bin", "MES-USER" + uU);
+			var userInput = (RegisterUserInput)userList.GetChild(i);
+			var fullName = userInput.fullName.Text;
+			var userName = userInput.userName.Text;
+			var password = userInput.password.Text;
+			var isAdmin = userInput.isAdmin.ButtonPressed;
+			var userConfig = new ConfigFile();
+			userConfig.SetValue("UserData", "name", fullName);
+			userConfig.SetValue("UserData", "password", password);
+			userConfig.SetValue("UserData", "isAdmin", isAdmin);
+			userConfig.SaveEncryptedPass("user://usr/"  + userName + ".bin", "MES-USER" + userName);
 		}
 	}
 

@@ -694,10 +694,10 @@ public partial class ProductsMenu : Node
             // only non-service products with zero stock are listed.
             if (!(productData[4] == "1" && listNoStockButton.ButtonPressed))
             {
-                ListProduct _p = (ListProduct)productListing.Instantiate();
-                productListMenu.AddChild(_p);
-                _p.itemDescriptionManager = mainProgram.itemDescriptionWindow;
-                _p.GetData(productData[0], productData[1], productData[2], productData[3], productData[8], productData[4], productData[5], productData[12]);
+                ListProduct newListing = (ListProduct)productListing.Instantiate();
+                productListMenu.AddChild(newListing);
+                newListing.itemDescriptionManager = mainProgram.itemDescriptionWindow;
+                newListing.GetData(productData[0], productData[1], productData[2], productData[3], productData[8], productData[4], productData[5], productData[12]);
             }
         }
     }

@@ -36,11 +36,11 @@ public partial class PromosMenu : MarginContainer
             long promoID = long.Parse(fields[0]);
             short promoType = short.Parse(fields[1]);
             string? promoName = fields[2];
-            bool isPromoScheduled = false;
-            if (fields[3] == "1") { isPromoScheduled = true; }
+            bool isPromoActive = false;
+            if (fields[3] == "1") { isPromoActive = true; }
             long targetID = long.Parse(fields[4]);
             int quantityRequired = int.Parse(fields[5]);
-            int stock = int.Parse(fields[6]);
+            int getFor = int.Parse(fields[6]);
             short targetType = short.Parse(fields[7]);
             short discountType = short.Parse(fields[8]);
             float discountValue = float.Parse(fields[9]);
@@ -71,15 +71,15 @@ public partial class PromosMenu : MarginContainer
                 case 0:
                     {   // Buy 1, Get 1
                         if (quantityRequired == 0) { mainProgram.eventWindow.ShowCritical("", ""); return; }
-                        // The required quantity must be below the stock value, so a quantity of 5
-                        // needs a stock of at least 6.
-                        if (quantityRequired >= stock) { mainProgram.eventWindow.ShowCritical("", ""); return; }
+                        // The required quantity must be below the get-for amount, so a quantity of 5
+                        // needs a get-for amount of at least 6.
+                        if (quantityRequired >= getFor) { mainProgram.eventWindow.ShowCritical("", ""); return; }
                         break;
                     }
                 case 1:
                     {   // Buy 1, Get 2
                         if (quantityRequired == 0) { mainProgram.eventWindow.ShowCritical("", ""); return; }
-                        if (quantityRequired >= stock) { mainProgram.eventWindow.ShowCritical("", ""); return; }
+                        if (quantityRequired >= getFor) { mainProgram.eventWindow.ShowCritical("", ""); return; }
                         break;
                     }
                 case 2:
@@ -95,9 +95,9 @@ public partial class PromosMenu : MarginContainer
                             mainProgram.eventWindow.ShowWarning("ERR_TITLE_2", "ERR_DESC_2");
                             return;
                         }
-                        // A free item needs a stock above zero as well as an existing reward
-                        // product.
-                        if (stock <= 0) { mainProgram.eventWindow.ShowCritical("", ""); return; }
+                        // A free item needs a gift amount (getFor) above zero as well as an
+                        // existing reward product.
+                        if (getFor <= 0) { mainProgram.eventWindow.ShowCritical("", ""); return; }
                         break;
                     }
                 case 4:
@@ -114,7 +114,7 @@ public partial class PromosMenu : MarginContainer
                     }
             }
             // Add Promo to Database
-            GlobalManager.RegisterPromoToDataBase(fields[0], fields[1], fields[2], isPromoScheduled, fields[4], fields[5], fields[6], fields[7], fields[8], fields[9], fields[10]);
+            GlobalManager.RegisterPromoToDataBase(fields[0], fields[1], fields[2], isPromoActive, fields[4], fields[5], fields[6], fields[7], fields[8], fields[9], fields[10]);
 
             mainProgram.eventWindow.ShowMessage("MSG_TITLE_2", "MSG_DESC_2");
             ClearNewPromo();

@@ -113,7 +113,7 @@ public partial class ReportsMenu : MarginContainer
 
 		// These are counts of sales per payment type, not amounts; they feed the payment-type
 		// chart.
-		Godot.Collections.Dictionary<string, float> cashiers = new Godot.Collections.Dictionary<string, float>
+		Godot.Collections.Dictionary<string, float> paymentCounts = new Godot.Collections.Dictionary<string, float>
 		{
 			{ "GEN_CASH", cashCounter },
 			{ "GEN_CARD", cardCounter },
@@ -123,7 +123,7 @@ public partial class ReportsMenu : MarginContainer
 
 		dailyPaymentsChart.Set("center_text", "$" + total.ToString());
 		dailyPaymentsChart.Call("set_new_data", payments);
-		dailyPaymentsTypeChart.Call("set_new_data", cashiers);
+		dailyPaymentsTypeChart.Call("set_new_data", paymentCounts);
 
 		// After a daily refresh the daily list is rebuilt from its first batch.
 		ListSales(true);
@@ -433,7 +433,7 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", MathF.Round(other,2) }
 		};
 
-		Godot.Collections.Dictionary<string, float> cashiers = new Godot.Collections.Dictionary<string, float>
+		Godot.Collections.Dictionary<string, float> paymentCounts = new Godot.Collections.Dictionary<string, float>
 		{
 			{ "GEN_CASH", cashCounter },
 			{ "GEN_CARD", cardCounter },
@@ -443,7 +443,7 @@ public partial class ReportsMenu : MarginContainer
 
 		generalPaymentsChart.Set("center_text", "$" + total.ToString());
 		generalPaymentsChart.Call("set_new_data", payments);
-		generalPaymentsTypeChart.Call("set_new_data", cashiers);
+		generalPaymentsTypeChart.Call("set_new_data", paymentCounts);
 	}
 
 	/// <summary>
@@ -539,7 +539,7 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", MathF.Round(other,2) }
 		};
 
-		Godot.Collections.Dictionary<string, float> cashiers = new Godot.Collections.Dictionary<string, float>
+		Godot.Collections.Dictionary<string, float> paymentCounts = new Godot.Collections.Dictionary<string, float>
 		{
 			{ "GEN_CASH", cashCounter },
 			{ "GEN_CARD", cardCounter },
@@ -549,7 +549,7 @@ public partial class ReportsMenu : MarginContainer
 
 		generalPaymentsChart.Set("center_text", "$" + total.ToString());
 		generalPaymentsChart.Call("set_new_data", payments);
-		generalPaymentsTypeChart.Call("set_new_data", cashiers);
+		generalPaymentsTypeChart.Call("set_new_data", paymentCounts);
 	}
 
 	/// <summary>
@@ -648,7 +648,7 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", MathF.Round(other,2) }
 		};
 
-		Godot.Collections.Dictionary<string, float> cashiers = new Godot.Collections.Dictionary<string, float>
+		Godot.Collections.Dictionary<string, float> paymentCounts = new Godot.Collections.Dictionary<string, float>
 		{
 			{ "GEN_CASH", cashCounter },
 			{ "GEN_CARD", cardCounter },
@@ -658,7 +658,7 @@ public partial class ReportsMenu : MarginContainer
 
 		generalPaymentsChart.Set("center_text", "$" + total.ToString());
 		generalPaymentsChart.Call("set_new_data", payments);
-		generalPaymentsTypeChart.Call("set_new_data", cashiers);
+		generalPaymentsTypeChart.Call("set_new_data", paymentCounts);
 	}
 
 	/// <summary>
@@ -694,14 +694,14 @@ public partial class ReportsMenu : MarginContainer
 
 			DateTime date = DateTime.Parse(sale[1]);
 			// Month is 1-12, so month - 1 is the slot for that month.
-			int day = date.Month;
+			int month = date.Month;
 
 			float saleAmount = float.Parse(sale[2]);
 			float profitAmount = float.Parse(sale[3]);
 			float taxAmount = float.Parse(sale[6]);
 
-			monthlyTotals[day - 1] += saleAmount;
-			monthlyProfits[day - 1] += GlobalManager.isDemoMode ? profitAmount : profitAmount - taxAmount;
+			monthlyTotals[month - 1] += saleAmount;
+			monthlyProfits[month - 1] += GlobalManager.isDemoMode ? profitAmount : profitAmount - taxAmount;
 
 			total += saleAmount;
 			profits += profitAmount;
@@ -756,7 +756,7 @@ public partial class ReportsMenu : MarginContainer
 			{ "GEN_OTHER", MathF.Round(other,2) }
 		};
 
-		Godot.Collections.Dictionary<string, float> cashiers = new Godot.Collections.Dictionary<string, float>
+		Godot.Collections.Dictionary<string, float> paymentCounts = new Godot.Collections.Dictionary<string, float>
 		{
 			{ "GEN_CASH", cashCounter },
 			{ "GEN_CARD", cardCounter },
@@ -766,6 +766,6 @@ public partial class ReportsMenu : MarginContainer
 
 		generalPaymentsChart.Set("center_text", "$" + total.ToString());
 		generalPaymentsChart.Call("set_new_data", payments);
-		generalPaymentsTypeChart.Call("set_new_data", cashiers);
+		generalPaymentsTypeChart.Call("set_new_data", paymentCounts);
 	}
 }
