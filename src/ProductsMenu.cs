@@ -259,13 +259,12 @@ public partial class ProductsMenu : Node
 
     public void RegisterSearchDepartment(){
         // Points the shared search popup at this spin box, so that the picked department id is
-        // written into it. Data type 2 lists departments and 1 lists providers, as used in these
-        // methods.
+        // written into it.
         mainMenu.searchWindowUsingLineEdit=false;
         mainMenu.searchWindowSpinBoxInput=registerProductDepartmentID;
         mainMenu.needsSearchButton=false;
 
-        searchProductWindow.SetDataType(2);
+        searchProductWindow.SetDataType((int)SearchBoxManager.SearchType.Departments);
         searchProductWindow.Popup();
     }
 
@@ -274,7 +273,7 @@ public partial class ProductsMenu : Node
         mainMenu.searchWindowSpinBoxInput=registerProductProviderId;
         mainMenu.needsSearchButton=false;
 
-        searchProductWindow.SetDataType(1);
+        searchProductWindow.SetDataType((int)SearchBoxManager.SearchType.Providers);
         searchProductWindow.Popup();
     }
 
@@ -503,7 +502,7 @@ public partial class ProductsMenu : Node
         mainMenu.searchWindowSpinBoxInput=updateProductDepartmentID;
         mainMenu.needsSearchButton=false;
 
-        searchProductWindow.SetDataType(2);
+        searchProductWindow.SetDataType((int)SearchBoxManager.SearchType.Departments);
         searchProductWindow.Popup();
     }
 
@@ -512,7 +511,7 @@ public partial class ProductsMenu : Node
         mainMenu.searchWindowSpinBoxInput=updateProductProviderId;
         mainMenu.needsSearchButton=false;
 
-        searchProductWindow.SetDataType(1);
+        searchProductWindow.SetDataType((int)SearchBoxManager.SearchType.Providers);
         searchProductWindow.Popup();
     }
 

@@ -17,21 +17,21 @@ public partial class SearchProductWindow : Window
 		searchType = dataType;
 		switch (searchType)
 		{
-			case 1:
+			case (int)SearchBoxManager.SearchType.Providers:
 				Title = "DESC_SEARCH_PROVIDER";
 				title.Text = "DESC_SEARCH_PROVIDER";
 				itemType.Text = "GEN_PROVIDER";
 				price.Text = "GEN_PHONE";
 				stock.Text = "GEN_EMAIL";
 				break;
-			case 2:
+			case (int)SearchBoxManager.SearchType.Departments:
 				Title = "DESC_SEARCH_DEPARTMENT";
 				title.Text = "DESC_SEARCH_DEPARTMENT";
 				itemType.Text = "GEN_DEPARTMENT";
 				price.Text = "GEN_PRODUCTS";
 				stock.Text = "GEN_IN_STOCK";
 				break;
-			case 3:
+			case (int)SearchBoxManager.SearchType.Promotions:
 				Title = "DESC_SEARCH_PROMO";
 				title.Text = "DESC_SEARCH_PROMO";
 				itemType.Text = "GEN_PROMOS";
@@ -52,13 +52,13 @@ public partial class SearchProductWindow : Window
 		string[][] results;
 		switch (searchType)
 		{
-			case 1:
+			case (int)SearchBoxManager.SearchType.Providers:
 				results = GlobalManager.SearchProviders(inputText);
 				break;
-			case 2:
+			case (int)SearchBoxManager.SearchType.Departments:
 				results = GlobalManager.SearchDepartment(inputText);
 				break;
-			case 3:
+			case (int)SearchBoxManager.SearchType.Promotions:
 				results = GlobalManager.SearchPromos(inputText);
 				break;
 			default:
@@ -72,7 +72,7 @@ public partial class SearchProductWindow : Window
 		{
 			switch (searchType)
 			{
-				case 1:
+				case (int)SearchBoxManager.SearchType.Providers:
 					foreach (string[] values in results)
 					{
 						// The cap counts children of listingMenu, which ClearSearch emptied with
@@ -88,7 +88,7 @@ public partial class SearchProductWindow : Window
 						}
 					}
 					break;
-				case 2:
+				case (int)SearchBoxManager.SearchType.Departments:
 					foreach (string[] values in results)
 					{
 						if (listingMenu.GetChildCount() < 10)
@@ -101,7 +101,7 @@ public partial class SearchProductWindow : Window
 						}
 					}
 					break;
-				case 3:
+				case (int)SearchBoxManager.SearchType.Promotions:
 					foreach (string[] values in results)
 					{
 						if (listingMenu.GetChildCount() < 10)
