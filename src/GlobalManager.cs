@@ -25,7 +25,6 @@ public partial class GlobalManager : Node
 	public static string shopAddress;
 	public static float defaultTAX;
 
-	public static GDScript databaseManagerScript;
 	public static GodotObject dbManager;
 
 	public static bool skipLogin = false;

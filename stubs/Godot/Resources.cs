@@ -16,9 +16,6 @@ public partial class Resource : RefCounted
 	public string ResourcePath { get; set; } = "";
 }
 
-public partial class Script : Resource { }
-public partial class GDScript : Script { }
-
 /// <summary>Stand-in member: what a scene file would hold, for the host's scene table.</summary>
 public sealed class SceneSpec
 {
